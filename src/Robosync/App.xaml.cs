@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace Robosync
+{
+    public partial class App : Application
+    {
+    }
+}

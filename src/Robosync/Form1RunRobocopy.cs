@@ -1,0 +1,18 @@
+using System.Drawing.Imaging;
+using System.Windows.Forms;
+using IWshRuntimeLibrary;
+using Microsoft.WindowsAPICodePack.Shell;
+
+namespace RoboSync
+{
+    /// <summary>
+    /// Holds no state or behavior yet; the constructor does nothing.
+    /// </summary>
+    class Form1RunRobocopy
+    {
+        public Form1RunRobocopy ()
+        {
+
+        }
+    }
+}
