@@ -246,6 +246,15 @@ namespace Robosync
             return null;
         }
 
+        public List<String> sources { get { return oldSources; } }
+
+        public bool isSmartphone { get { return oldSources.Any(s => s.StartsWith("MTP@")); } }
+
+        public CatalogItem[] GetAllItems()
+        {
+            return db.ToArray();
+        }
+
         public void AddItem(FileInfo fi)
         {
             CatalogItem ici = new CatalogItem(fi, operationType.Add);
@@ -593,7 +602,7 @@ namespace Robosync
 
         private void UpdateCatalogItems(String path, Shell32.FolderItem folder)
         {
-            foreach (var i in folder.GetFolder.Items())
+            foreach (var i in ((Shell32.Folder)folder.GetFolder).Items())
             {
                 Shell32.FolderItem targetItem = (Shell32.FolderItem)i;
                 // Add to catalog
@@ -624,7 +633,7 @@ namespace Robosync
         {
             // On MTP device:   \Внутренний накопитель\1Projects\projects_delphi\barcode\App
 
-            Shell32.Folder fo = fiRoot.GetFolder;
+            Shell32.Folder fo = (Shell32.Folder)fiRoot.GetFolder;
 
             Shell32.FolderItem FI = null;
             foreach (String s in path.Split(Char.Parse(@"\")).Skip(1).ToArray())
@@ -636,7 +645,7 @@ namespace Robosync
                     return null;
                 }
                 if (!FI.IsFolder) return null;
-                fo = FI.GetFolder;
+                fo = (Shell32.Folder)FI.GetFolder;
             }
             Logger.Info("On " + name + " found folder " + path + "");
             return FI;

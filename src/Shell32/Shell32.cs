@@ -7,6 +7,29 @@ using System.Reflection;
 namespace Shell32
 {
     /// <summary>
+    /// The Shell.Application dispatch interface. It is bound late, so NameSpace is called by its
+    /// DispId; new Shell() creates the ShellClass below.
+    /// </summary>
+    [Guid("D8F015C0-C278-11CE-A49E-444553540000")]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
+    [CoClass(typeof(ShellClass))]
+    [ComImport]
+    public interface Shell
+    {
+        [MethodImpl(MethodImplOptions.InternalCall)]
+        [DispId(1610743810)]
+        [return: MarshalAs(UnmanagedType.Interface)]
+        Folder NameSpace([In][MarshalAs(UnmanagedType.Struct)] object vDir);
+    }
+
+    [Guid("13709620-C279-11CE-A49E-444553540000")]
+    [ClassInterface(ClassInterfaceType.None)]
+    [ComImport]
+    public class ShellClass
+    {
+    }
+
+    /// <summary>
     /// This is an embedded interop type matched to the COM interface by GUID. Members are called by
     /// DispId, so the ids must stay unchanged.
     /// </summary>

@@ -1,7 +1,5 @@
 using System.Drawing.Imaging;
 using System.Windows.Forms;
-using IWshRuntimeLibrary;
-using Microsoft.WindowsAPICodePack.Shell;
 
 namespace RoboSync
 {

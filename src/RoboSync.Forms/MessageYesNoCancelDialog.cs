@@ -1,0 +1,21 @@
+using System.Windows.Forms;
+
+namespace RoboSync
+{
+	/// <summary>
+	/// Shows Message; ShowDialog returns the DialogResult of the button pressed.
+	/// </summary>
+	public partial class MessageYesNoCancelDialog : Form
+	{
+		public MessageYesNoCancelDialog()
+		{
+			this.InitializeComponent();
+		}
+
+		public string Message
+		{
+			get { return label1.Text; }
+			set { label1.Text = value; }
+		}
+	}
+}

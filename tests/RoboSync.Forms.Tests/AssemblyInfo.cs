@@ -1,0 +1,4 @@
+using Xunit;
+
+// Settings and the WinForms windows are static, process-wide state.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
