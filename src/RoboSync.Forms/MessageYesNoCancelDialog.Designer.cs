@@ -33,9 +33,9 @@ namespace RoboSync
 			// 
 			this.button1.DialogResult = System.Windows.Forms.DialogResult.Yes;
 			this.button1.Font = new System.Drawing.Font("Meiryo UI", 9F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(128)));
-			this.button1.Location = new System.Drawing.Point(135, 106);
+			this.button1.Location = new System.Drawing.Point(135, 104);
 			this.button1.Name = "button1";
-			this.button1.Size = new System.Drawing.Size(75, 23);
+			this.button1.Size = new System.Drawing.Size(75, 27);
 			this.button1.TabIndex = 1;
 			this.button1.Text = "はい";
 			this.button1.UseVisualStyleBackColor = true;
@@ -44,9 +44,9 @@ namespace RoboSync
 			// 
 			this.button2.DialogResult = System.Windows.Forms.DialogResult.No;
 			this.button2.Font = new System.Drawing.Font("Meiryo UI", 9F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(128)));
-			this.button2.Location = new System.Drawing.Point(216, 106);
+			this.button2.Location = new System.Drawing.Point(216, 104);
 			this.button2.Name = "button2";
-			this.button2.Size = new System.Drawing.Size(75, 23);
+			this.button2.Size = new System.Drawing.Size(75, 27);
 			this.button2.TabIndex = 2;
 			this.button2.Text = "いいえ";
 			this.button2.UseVisualStyleBackColor = true;
@@ -55,9 +55,9 @@ namespace RoboSync
 			// 
 			this.button3.DialogResult = System.Windows.Forms.DialogResult.Cancel;
 			this.button3.Font = new System.Drawing.Font("Meiryo UI", 9F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(128)));
-			this.button3.Location = new System.Drawing.Point(297, 106);
+			this.button3.Location = new System.Drawing.Point(297, 104);
 			this.button3.Name = "button3";
-			this.button3.Size = new System.Drawing.Size(75, 23);
+			this.button3.Size = new System.Drawing.Size(75, 27);
 			this.button3.TabIndex = 3;
 			this.button3.Text = "キャンセル";
 			this.button3.UseVisualStyleBackColor = true;
