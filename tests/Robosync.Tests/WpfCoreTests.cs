@@ -100,6 +100,40 @@ namespace Robosync.Tests
         }
 
         [Fact]
+        public void PrepareSyncReplacesAnItemWhoseTypeChanged()
+        {
+            string src = Path.Combine(dir, "src");
+            string turned = Make(@"src/item", "file first");
+            Regex none = new Regex("(?!)");
+            Catalog first = new Catalog(dir);
+            new Syncer().PrepareSync(new[] { src }, none, none, first, dir);
+            first.SaveToZip(new[] { src });
+
+            File.Delete(turned);
+            Make(@"src/item/inner.txt", "now a folder");
+            Catalog catalog = new Catalog(dir);
+            new Syncer().PrepareSync(new[] { src }, none, none, catalog, dir);
+
+            CatalogItem[] items = catalog.GetAllItems().Where(i => i.fullPatch == turned).ToArray();
+            Assert.Equal("File Delete, Directory Add", string.Join(", ", items.Select(i => i.fstype + " " + i.optype)));
+            Assert.Equal(operationType.Add, catalog.GetItemByPath(Path.Combine(turned, "inner.txt")).optype);
+        }
+
+        [Fact]
+        public void FailedOperationsAreUndoneInTheCatalog()
+        {
+            CatalogItem added = new CatalogItem(@"C:.txt", "File", "1", "2", "3") { optype = operationType.Add };
+            added.SetOperationFailed();
+            Assert.Equal(operationType.Delete, added.optype);
+
+            CatalogItem updated = new CatalogItem(@"C:.txt", "File", "1", "2", "3") { optype = operationType.Update };
+            updated.SetOperationFailed();
+            Assert.Equal(operationType.No, updated.optype);
+            // A zeroed entry never equals a real file, so the next run copies it again.
+            Assert.Equal(@"C:.txt|File|0|0|0|", updated.ToString());
+        }
+
+        [Fact]
         public void LoggerFollowsTheTaskLogLevel()
         {
             MemoryTarget memory = new MemoryTarget("memory") { Layout = "${level} ${message}" };
