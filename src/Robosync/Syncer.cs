@@ -250,7 +250,7 @@ namespace Robosync
                 }
 
                 // A folder that throws while being read or walked is logged and skipped, and the
-                // rest of the walk goes on.
+                // rest of the walk goes on; a stop ends the walk.
                 try
                 {
                     CatalogItem item = catalog.GetItemByPath(di.FullName);
@@ -271,6 +271,7 @@ namespace Robosync
                     }
                     Count += PrepareIOFolder(di, reDir, reFile, catalog);
                 }
+                catch (InvalidOperationException) { throw; }
                 catch (Exception ex)
                 {
                     Logger.Debug("Skip not accessible folder " + di.FullName);
@@ -362,9 +363,9 @@ namespace Robosync
 
         private string PathToDestination(string sourcePath, string destPath)
         {
-            if (this.mtpDevice != null)
+            if (this.mtpDevice != null && isBackupMode)
             {
-                // Device paths drop their first segment, the device part, before mapping.
+                // Backup-mode device paths drop their first segment, the device part, before mapping.
                 sourcePath = String.Join("\\", sourcePath.Split('\\').Skip(1));
             }
 
@@ -381,7 +382,7 @@ namespace Robosync
             {
                 // Mirror mode keeps only the part after the first source; "C:\Data\a.txt" with
                 // source "C:\Data" and target "E:\M" gives "E:\M\a.txt".
-                destPath = destPath + sourcePath.Remove(0, syncSource.Length);
+                destPath = destPath + sourcePath.Remove(0, syncSource.TrimEnd(Catalog.FS_SPR.ToCharArray()).Length);
             }
 
             return destPath;
@@ -516,10 +517,19 @@ namespace Robosync
             }
             catch (DirectoryNotFoundException)
             {
-                // On a missing parent folder, the folder is created but the file is not copied
-                // again in this pass, and no error is counted.
+                // On a missing parent folder, the folder is created and the file copied again.
                 string destPath = System.IO.Path.GetDirectoryName(to);
                 SafeCreateDir(destPath);
+                try
+                {
+                    File.Copy(from, to, true);
+                    Logger.Debug("Ok copy file " + from + "");
+                }
+                catch (Exception ex)
+                {
+                    Logger.Error("Failed copy file " + from + ". " + ex.Message);
+                    return 1;
+                }
             }
             catch (Exception ex)
             {

@@ -35,6 +35,7 @@ namespace Shell32
     /// </summary>
     [CompilerGenerated]
     [Guid("BBCBDE60-C3FF-11CE-8350-444553540000")]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     [DefaultMember("Title")]
     [ComImport]
     [TypeIdentifier]
@@ -56,6 +57,7 @@ namespace Shell32
 
     [CompilerGenerated]
     [Guid("744129E0-CBE5-11CE-8350-444553540000")]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     [ComImport]
     [TypeIdentifier]
     public interface FolderItems : IEnumerable
@@ -72,6 +74,7 @@ namespace Shell32
 
     [CompilerGenerated]
     [Guid("FAC32C80-CBE4-11CE-8350-444553540000")]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     [DefaultMember("Name")]
     [ComImport]
     [TypeIdentifier]

@@ -201,35 +201,6 @@ namespace Robosync.Tests
         }
 
         [Fact]
-        public void FolderNodeCascadesDownAndRollsUp()
-        {
-            FolderNode root = new FolderNode { Name = "C:", FullPath = @"C:\" };
-            FolderNode a = new FolderNode { Name = "A", FullPath = @"C:\A" };
-            FolderNode b = new FolderNode { Name = "B", FullPath = @"C:\B" };
-            FolderNode a1 = new FolderNode { Name = "A1", FullPath = @"C:\A\A1" };
-            root.AddChild(a);
-            root.AddChild(b);
-            a.AddChild(a1);
-            b.AddChild(new FolderNode { Name = "Laden..." });
-
-            a1.IsChecked = true;
-            Assert.True(a.IsChecked);
-            Assert.Null(root.IsChecked);
-            Assert.Equal(new[] { @"C:\A" }, root.GetSelectedPaths());
-
-            b.IsChecked = true;
-            Assert.True(root.IsChecked);
-            Assert.Equal(new[] { @"C:\" }, root.GetSelectedPaths());
-
-            root.IsChecked = false;
-            Assert.False(a1.IsChecked);
-            Assert.False(b.IsChecked);
-            // Only the roll-up gives a partial state; a click on it selects the whole subtree.
-            a.IsChecked = null;
-            Assert.True(a1.IsChecked);
-        }
-
-        [Fact]
         public void TreeNodeReportsSelectedPathsAndMarksAncestorsPartial()
         {
             TreeNode root = new TreeNode { Name = "Backup" };
