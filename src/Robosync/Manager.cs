@@ -290,12 +290,11 @@ namespace Robosync
             UpdateTaskStatus("Restore");
             string root = reTask.backupRootPath.TrimEnd('\\');
             int errors = 0;
+            // Each item is found where Syncer.PathToDestination put it in the backup.
+            Syncer mapper = new Syncer { isBackupMode = reTask.isTypeBackup, syncSource = reTask.syncSourcePath };
             foreach (CatalogItem item in catalog.GetAllItems().Where(i => reTask.reList.Any(p => i.fullPatch == p || i.fullPatch.StartsWith(p + "\\"))))
             {
-                // The place Syncer.PathToDestination gave the item in the backup.
-                string inBackup = reTask.isTypeBackup
-                    ? root + "\\" + item.fullPatch.Replace(":", "")
-                    : root + item.fullPatch.Remove(0, reTask.syncSourcePath.Length);
+                string inBackup = mapper.PathToDestination(item.fullPatch, root);
                 string target = string.IsNullOrEmpty(reTask.reDest) ? item.fullPatch : reTask.reDest.TrimEnd('\\') + inBackup.Substring(root.Length);
                 try
                 {

@@ -11,7 +11,7 @@ namespace Robosync
 {
     public class Syncer
     {
-        private string syncSource;
+        internal string syncSource;
 
         public bool IsStopping;
         public bool IsRunning;
@@ -361,7 +361,7 @@ namespace Robosync
             }
         }
 
-        private string PathToDestination(string sourcePath, string destPath)
+        internal string PathToDestination(string sourcePath, string destPath)
         {
             if (this.mtpDevice != null && isBackupMode)
             {
