@@ -14,9 +14,8 @@ namespace RoboSync {
             if (index < length) {
                 return false;
             }
-            // Matches only byte 136 followed by an ASCII digit or space; b must hold at least two
-            // bytes.
-            if ((((int)b[0]) == 136) && (((((int)b[1]) >= 48) && (((int)b[1]) <= 57)) || (((int)b[1]) == 32))) { // 8+number
+            // Matches only byte 136 followed by an ASCII digit or space; a shorter b is refused.
+            if ((b.Length > 1) && (((int)b[0]) == 136) && (((((int)b[1]) >= 48) && (((int)b[1]) <= 57)) || (((int)b[1]) == 32))) { // 8+number
                 // The second byte is kept as its own ASCII character, so 136 followed by 53 gives
                 // the prefix plus '5'.
                 charsToReturn = "ｴ" + ((char)b[1]);
@@ -55,7 +54,7 @@ namespace RoboSync {
         }
 
         public override void Reset() {
-            index = 0;
+            index = length;
         }
     }
 }

@@ -533,6 +533,7 @@ namespace RoboSync
 				// Setting Text fires TextChanged, which revalidates and rebuilds the string.
 				poi.TextBox.Text = ofd.FileName;
 			}
+			ofd.Dispose();
 			return;
 		}
 		private void Form4_SizeChanged(object sender, EventArgs e)
@@ -698,7 +699,7 @@ namespace RoboSync
 		}
 		/// <summary>
 		/// Ticks the item, and the tick fires PanelChanged before the text is set. Among options
-		/// with a text box, only MT may come without a value. XF, XD and IF must come without a
+		/// with a text box, only the MT type (MT, LFSM) may come without a value. XF, XD and IF must come without a
 		/// colon value, because their values follow as separate tokens. An unknown name returns
 		/// false.
 		/// </summary>
@@ -710,7 +711,7 @@ namespace RoboSync
 				if (String.Equals(poi.OptionName, name, StringComparison.OrdinalIgnoreCase))
 				{
 					poi.CheckBox.Checked = true;
-					if (String.Equals(name, "MT", StringComparison.OrdinalIgnoreCase))
+					if (poi.OptionType == OptionType.MT)
 					{
 						poi.TextBox.Text = (param == null) ? "" : param;
 						return true;

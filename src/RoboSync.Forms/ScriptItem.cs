@@ -128,9 +128,17 @@ namespace RoboSync
         /// </summary>
         public bool SaveScriptFile(SaveScriptFileMode mode)
         {
-            if (!Directory.Exists(Path.GetDirectoryName(FileName)))
+            try
             {
-                Directory.CreateDirectory(Path.GetDirectoryName(FileName));
+                if (!Directory.Exists(Path.GetDirectoryName(FileName)))
+                {
+                    Directory.CreateDirectory(Path.GetDirectoryName(FileName));
+                }
+            }
+            catch (Exception)
+            {
+                RoboSyncDialog.Show("スクリプトファイルの保存に失敗しました。");
+                return false;
             }
 
             if (!File.Exists(FileName))

@@ -114,8 +114,9 @@ namespace RoboSync
         }
 
         /// <summary>
-        /// A null path starts a new, unsaved settings set. Returns false when the user cancels or
-        /// the file cannot be used, and in that case the previous settings and path stay in effect.
+        /// A null path starts a new, unsaved settings set. Returns false when the user cancels, the
+        /// changed settings are not saved or the file cannot be used, and in that case the previous
+        /// settings and path stay in effect.
         /// </summary>
         public static bool LoadConf(string confpath)
         {
@@ -126,7 +127,10 @@ namespace RoboSync
                 switch (RoboSyncYesNoCancelDialog.Show("現在の設定は変更されています。設定ファイルに保存しますか？"))
                 {
                     case DialogResult.Yes:
-                        SaveConf(SaveConfMode.Save);
+                        if (!SaveConf(SaveConfMode.Save))
+                        {
+                            return false;
+                        }
                         break;
                     case DialogResult.Cancel:
                         return false;
@@ -603,10 +607,10 @@ namespace RoboSync
             // forward slashes and "..", as in "C:\a\..\b", therefore fail.
             string s2 = UnquotePathName(s);
 
-            if (s != null)
+            if (s2 != null)
             {
                 char[] sc = { '<', '>', '"', '/', '|', '?', '*' };
-                if (s.IndexOfAny(sc) != -1)
+                if (s2.IndexOfAny(sc) != -1)
                 {
                     return false;
                 }

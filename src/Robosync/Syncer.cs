@@ -503,7 +503,7 @@ namespace Robosync
             FileInfo fi = new FileInfo(from);
             // FAT32 files must stay below 4 GB; too large files are logged and counted as success,
             // not as failures.
-            if (destFs == "FAT32" && fi.Length > 4294967296)
+            if (destFs == "FAT32" && fi.Exists && fi.Length > 4294967296)
             {
                 Logger.Warn("File copy skip " + from + ". Size exceed max allowed size 4GB on FAT32.");
                 return 0;

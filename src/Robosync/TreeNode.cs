@@ -215,7 +215,7 @@ namespace Robosync
                 // Kind-Node auswählen oder abwählen
                 foreach (var child in Children)
                 {
-                    child.SetIsChecked(false);
+                    child.SetIsChecked(value);
                 }
 
                 // Beispiel: Event auslösen
@@ -258,7 +258,7 @@ namespace Robosync
 
             var allChecked = Children.All(c => c.IsChecked == true);
             var noneChecked = Children.All(c => c.IsChecked == false);
-            bool? newState = allChecked ? (bool?)null : noneChecked ? false : (bool?)null;
+            bool? newState = allChecked ? true : noneChecked ? false : (bool?)null;
 
 
             if (_isChecked != newState)

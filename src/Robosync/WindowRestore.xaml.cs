@@ -98,7 +98,7 @@ namespace Robosync
         private Manager manager;
 
         /// <summary>
-        /// OnTreeNodeChanged strips "Backup\" as a literal string, so both must change together.
+        /// OnTreeNodeChanged strips this name and its backslash from the front of each path.
         /// </summary>
         private const string RootNodeName = "Backup";
 
@@ -226,7 +226,7 @@ namespace Robosync
         private void OnTreeNodeChanged(object sender, NodeChangedEventArgs e)
         {
             // Gives catalog-relative paths, for example "Backup\C:\Data" becomes "C:\Data".
-            String path = e.FullPath.Replace("Backup" + "\\", "");
+            String path = e.FullPath.Substring(RootNodeName.Length + 1);
             if (e.isSelected == null || e.isSelected != true)
             {
                 lbSources.Items.Remove(path);
@@ -283,14 +283,15 @@ namespace Robosync
 
         }
         /// <summary>
-        /// Closing is cancelled and the window is hidden so it can be reused. The catalog, task and
-        /// tree are cleared for the next LoadCatalog.
+        /// Closing is cancelled and the window is hidden so it can be reused. The catalog, task,
+        /// tree and source list are cleared for the next LoadCatalog.
         /// </summary>
         private void CloseWindow(object sender, CancelEventArgs e)
         {
             reCatalog = null;
             syncTask = null;
             treeView.Items.Clear();
+            lbSources.Items.Clear();
             Manager.UpdateTaskStatus("Waiting");
             Hide();
             e.Cancel = true;

@@ -250,6 +250,10 @@ namespace Robosync
 
                             if (!item.IsFileSystem)
                             {
+                                if (this.mtp == null)
+                                {
+                                    this.mtp = new MTPDevice(item);
+                                }
                                 this.mtp.UpdateDictionary(item.Name, item.Path.ToString());
                             }
                         }

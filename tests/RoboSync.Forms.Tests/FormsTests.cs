@@ -167,7 +167,7 @@ namespace RoboSync.Tests
 		[Fact]
 		public void Form4ReadsAnOptionStringBackIntoItsBoxes()
 		{
-			using (Form4 form = new Form4("/MT:8 /XF a.txt \"b c.txt\" /R:3 /copy:dat /LOG:\"" + Path.Combine(dir, "my log.txt") + "\""))
+			using (Form4 form = new Form4("/MT:8 /XF a.txt \"b c.txt\" /R:3 /LFSM /copy:dat /LOG:\"" + Path.Combine(dir, "my log.txt") + "\""))
 			{
 				form.Show();
 				Assert.True(Option(form, "/MT[:n]").Checked);
@@ -175,10 +175,11 @@ namespace RoboSync.Tests
 				Assert.True(Option(form, "/XF file [file]...").Checked);
 				Assert.Equal("a.txt \"b c.txt\"", Parameter(form, "/XF file [file]...").Text);
 				Assert.Equal("3", Parameter(form, "/R:n").Text);
+				Assert.True(Option(form, "/LFSM[:n[KMG]]").Checked);
 				Assert.Equal("dat", Parameter(form, "/COPY:copyflag[s]").Text);
 				Assert.Equal(Path.Combine(dir, "my log.txt"), Parameter(form, "/LOG:file").Text);
 				Assert.False(Option(form, "/MIR").Checked);
-				Assert.Equal("/COPY:dat /MT:8 /XF a.txt \"b c.txt\" /R:3 /LOG:\"" + Path.Combine(dir, "my log.txt") + "\"", Find<TextBox>(form, "textBox1").Text);
+				Assert.Equal("/COPY:dat /MT:8 /LFSM /XF a.txt \"b c.txt\" /R:3 /LOG:\"" + Path.Combine(dir, "my log.txt") + "\"", Find<TextBox>(form, "textBox1").Text);
 			}
 		}
 	}

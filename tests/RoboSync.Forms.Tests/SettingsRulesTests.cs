@@ -33,6 +33,19 @@ namespace RoboSync.Tests
 		}
 
 		[Fact]
+		public void DecoderFallbackRecoversByte136AndADigitAndStartsAfreshAfterReset()
+		{
+			System.Text.DecoderFallbackBuffer buffer = new CustomDecoderFallback().CreateFallbackBuffer();
+			Assert.False(buffer.Fallback(new byte[] { 136 }, 0));
+			Assert.True(buffer.Fallback(new byte[] { 136, 53 }, 0));
+			Assert.Equal("ｴ5\0", new string(new[] { buffer.GetNextChar(), buffer.GetNextChar(), buffer.GetNextChar() }));
+			buffer.Reset();
+			Assert.Equal(0, buffer.Remaining);
+			Assert.True(buffer.Fallback(new byte[] { 136, 32 }, 0));
+			Assert.Equal(2, buffer.Remaining);
+		}
+
+		[Fact]
 		public void NewCopyItemIdReusesTheSmallestFreeId()
 		{
 			Conf saved = Settings.Conf;

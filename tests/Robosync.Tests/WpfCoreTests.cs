@@ -201,7 +201,7 @@ namespace Robosync.Tests
         }
 
         [Fact]
-        public void TreeNodeReportsSelectedPathsAndMarksAncestorsPartial()
+        public void TreeNodeCascadesDownAndRollsUpCheckedPartialAndCleared()
         {
             TreeNode root = new TreeNode { Name = "Backup" };
             TreeNode drive = new TreeNode { Name = "C:", Parent = root };
@@ -223,15 +223,24 @@ namespace Robosync.Tests
             Assert.Null(drive.IsChecked);
             Assert.Equal(new[] { @"Backup\C:\Data\x.txt" }, selected);
 
-            // Checking a folder takes its children out of the selection.
-            data.IsChecked = true;
-            Assert.False(x.IsChecked);
-            Assert.Null(drive.IsChecked);
-            Assert.Equal(new[] { @"Backup\C:\Data" }, selected);
+            // The last unchecked child makes its ancestors checked.
+            y.IsChecked = true;
+            Assert.True(data.IsChecked);
+            Assert.True(drive.IsChecked);
+            Assert.Equal(new[] { @"Backup\C:", @"Backup\C:\Data", @"Backup\C:\Data\x.txt", @"Backup\C:\Data\y.txt" }, selected.OrderBy(p => p));
 
             data.IsChecked = null;
             Assert.False(data.IsChecked);
+            Assert.False(x.IsChecked);
+            Assert.False(drive.IsChecked);
             Assert.Empty(selected);
+
+            // Checking a folder checks its whole subtree.
+            data.IsChecked = true;
+            Assert.True(x.IsChecked);
+            Assert.True(y.IsChecked);
+            Assert.True(drive.IsChecked);
+            Assert.Equal(4, selected.Count);
         }
     }
 }
