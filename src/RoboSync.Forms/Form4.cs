@@ -699,9 +699,9 @@ namespace RoboSync
 		}
 		/// <summary>
 		/// Ticks the item, and the tick fires PanelChanged before the text is set. Among options
-		/// with a text box, only the MT type (MT, LFSM) may come without a value. XF, XD and IF must come without a
-		/// colon value, because their values follow as separate tokens. An unknown name returns
-		/// false.
+		/// with a text box, only the MT type (MT, LFSM) may come without a value. XF, XD and IF
+		/// must come without a colon value, because their values follow as separate tokens. An
+		/// unknown name returns false.
 		/// </summary>
 		private bool SetPanelItemValue(string name, string param)
 		{
