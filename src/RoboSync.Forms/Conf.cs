@@ -37,7 +37,7 @@ namespace RoboSync
         /// Field initializers do not run during deserialization. Loaded values come only from the
         /// file or, for optional fields missing from it, the type default.
         /// </summary>
-        public string RoboCopyCommand = "C:\\Windows\\System32\\Robocopy.exe";
+        public string RoboCopyCommand = Settings.DefaultRoboCopyCommand;
         public string DefaultOption = "";
         public List<CopyItem> CopyItemList = new List<CopyItem>();
         public List<ScriptItem> ScriptItemList = new List<ScriptItem>();
@@ -63,7 +63,7 @@ namespace RoboSync
 
         // don't increment here, use Settings.ConfVersion
         [OptionalField(VersionAdded = 2)]
-        public int ConfVersion = 3;
+        public int ConfVersion = Settings.ConfVersion;
         [OnDeserializing]
         private void SetConfDefaultOnDeserializing(StreamingContext sc)
         {

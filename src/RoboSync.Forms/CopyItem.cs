@@ -174,7 +174,7 @@ namespace RoboSync
             // attrib
             if (type == 0 && RunAttribSH)
             {
-                sb.Append(Settings.ConcatArgs("attrib -s -h", Settings.QuotePathNameWithSpacePercent(DstFolder)));
+                sb.Append(Settings.ConcatArgs(Settings.AttribCommand, Settings.QuotePathNameWithSpacePercent(DstFolder)));
                 sb.Append("\r\n");
             }
 

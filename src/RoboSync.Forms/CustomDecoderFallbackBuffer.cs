@@ -15,7 +15,7 @@ namespace RoboSync {
                 return false;
             }
             // Matches only byte 136 followed by an ASCII digit or space; a shorter b is refused.
-            if ((b.Length > 1) && (((int)b[0]) == 136) && (((((int)b[1]) >= 48) && (((int)b[1]) <= 57)) || (((int)b[1]) == 32))) { // 8+number
+            if ((b.Length > 1) && (b[0] == 136) && (((b[1] >= 48) && (b[1] <= 57)) || (b[1] == 32))) { // 8+number
                 // The second byte is kept as its own ASCII character, so 136 followed by 53 gives
                 // the prefix plus '5'.
                 charsToReturn = "ｴ" + ((char)b[1]);

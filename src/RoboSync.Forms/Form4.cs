@@ -723,21 +723,20 @@ namespace RoboSync
 					}
 					if (String.Equals(name, "XF", StringComparison.OrdinalIgnoreCase))
 					{
-						return (param == null) ? true : false;
+						return param == null;
 					}
 					if (String.Equals(name, "XD", StringComparison.OrdinalIgnoreCase))
 					{
-						return (param == null) ? true : false;
+						return param == null;
 					}
 					if (String.Equals(name, "IF", StringComparison.OrdinalIgnoreCase))
 					{
-						return (param == null) ? true : false;
+						return param == null;
 					}
 					if ((param == null) && (poi.TextBox == null)) return true;
 					if ((param != null) && (poi.TextBox != null))
 					{
-						TextBox textbox = poi.TextBox;
-						textbox.Text = param;
+						poi.TextBox.Text = param;
 						return true;
 					}
 					return false;

@@ -19,9 +19,9 @@ namespace RoboSync
 			// GetFullPath throws, the default path is kept.
 			if (args.Length != 0)
 			{
-				char[] invalidFileNameChars = Path.GetInvalidPathChars();
+				char[] invalidPathChars = Path.GetInvalidPathChars();
 				string p = Settings.UnquotePathName(args[0]);
-				if (p.IndexOfAny(invalidFileNameChars) < 0)
+				if (p.IndexOfAny(invalidPathChars) < 0)
 				{
 					try
 					{

@@ -159,12 +159,9 @@ namespace RoboSync
                     {
                         return true;
                     }
-                    if (mode == SaveScriptFileMode.Run)
+                    if (RoboSyncOKCancelDialog.Show("スクリプト(" + Name + ")のスクリプトファイルの内容が現在の設定と異なります。スクリプトファイルを生成しますか？") == DialogResult.Cancel)
                     {
-                        if (RoboSyncOKCancelDialog.Show("スクリプト(" + Name + ")のスクリプトファイルの内容が現在の設定と異なります。スクリプトファイルを生成しますか？") == DialogResult.Cancel)
-                        {
-                            return false;
-                        }
+                        return false;
                     }
                 }
                 else if (mode == SaveScriptFileMode.Generate)

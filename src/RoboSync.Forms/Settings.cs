@@ -22,7 +22,7 @@ namespace RoboSync
         public const string ConfExtension = ".robosync";
         public const string DefaultConfFileName = "Default";
         public static string DefaultConfFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), Application.ProductName);
-        public static string DefaultConfPath = Path.Combine(DefaultConfFolder, "Default" + ConfExtension);
+        public static string DefaultConfPath = Path.Combine(DefaultConfFolder, DefaultConfFileName + ConfExtension);
         public static string HelpFilePath = Path.Combine(Application.StartupPath, "RoboSync_Readme.txt");
         public static string CurrentConfPath = null;
 
