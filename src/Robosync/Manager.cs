@@ -292,10 +292,10 @@ namespace Robosync
             int errors = 0;
             // Each item is found where Syncer.PathToDestination put it in the backup.
             Syncer mapper = new Syncer { isBackupMode = reTask.isTypeBackup, syncSource = reTask.syncSourcePath };
-            foreach (CatalogItem item in catalog.GetAllItems().Where(i => reTask.reList.Any(p => i.fullPatch == p || i.fullPatch.StartsWith(p + "\\"))))
+            foreach (CatalogItem item in catalog.GetAllItems().Where(i => reTask.reList.Any(p => i.fullPath == p || i.fullPath.StartsWith(p + "\\"))))
             {
-                string inBackup = mapper.PathToDestination(item.fullPatch, root);
-                string target = string.IsNullOrEmpty(reTask.reDest) ? item.fullPatch : reTask.reDest.TrimEnd('\\') + inBackup.Substring(root.Length);
+                string inBackup = mapper.PathToDestination(item.fullPath, root);
+                string target = string.IsNullOrEmpty(reTask.reDest) ? item.fullPath : reTask.reDest.TrimEnd('\\') + inBackup.Substring(root.Length);
                 try
                 {
                     if (item.fstype == fsType.Directory)

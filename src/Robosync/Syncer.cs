@@ -30,7 +30,7 @@ namespace Robosync
             // is cleared before the new item is created at the same destination.
             foreach (CatalogItem cat_item in catalog.FilterAll(fsType.File, operationType.Delete))
             {
-                string destination = PathToDestination(cat_item.fullPatch, dest);
+                string destination = PathToDestination(cat_item.fullPath, dest);
                 if (this.SafeDeleteFile(destination) > 0) { err_count++; cat_item.SetOperationFailed(); }
 
                 if (this.IsStopping) { throw new InvalidOperationException("Syncronisation is stoped."); }
@@ -40,7 +40,7 @@ namespace Robosync
             // deleted folder goes with it.
             foreach (CatalogItem cat_item in catalog.FilterAll(fsType.Directory, operationType.Delete))
             {
-                string destination = PathToDestination(cat_item.fullPatch, dest);
+                string destination = PathToDestination(cat_item.fullPath, dest);
                 if (this.SafeDeleteDir(destination) > 0) { err_count++; cat_item.SetOperationFailed(); }
 
                 if (this.IsStopping) { throw new InvalidOperationException("Syncronisation is stoped."); }
@@ -50,7 +50,7 @@ namespace Robosync
             // folder in place.
             foreach (CatalogItem cat_item in catalog.FilterAll(fsType.Directory, operationType.Add))
             {
-                string destination = PathToDestination(cat_item.fullPatch, dest);
+                string destination = PathToDestination(cat_item.fullPath, dest);
                 if (this.SafeCreateDir(destination) > 0) { err_count++; cat_item.SetOperationFailed(); }
 
                 if (this.IsStopping) { throw new InvalidOperationException("Syncronisation is stoped."); }
@@ -60,8 +60,8 @@ namespace Robosync
             // only a stop request ends the pass early, by throwing.
             foreach (CatalogItem cat_item in catalog.FilterAll(fsType.File, operationType.Add))
             {
-                string destination = PathToDestination(cat_item.fullPatch, dest);
-                if (this.SafeCopyFile(cat_item.fullPatch, destination, driveFormat) > 0) { err_count++; cat_item.SetOperationFailed(); }
+                string destination = PathToDestination(cat_item.fullPath, dest);
+                if (this.SafeCopyFile(cat_item.fullPath, destination, driveFormat) > 0) { err_count++; cat_item.SetOperationFailed(); }
                 ;
                 // Progress grows by the item's length even when the copy failed or was skipped for
                 // size.
@@ -72,8 +72,8 @@ namespace Robosync
 
             foreach (CatalogItem cat_item in catalog.FilterAll(fsType.File, operationType.Update))
             {
-                string destination = PathToDestination(cat_item.fullPatch, dest);
-                if (this.SafeCopyFile(cat_item.fullPatch, destination, driveFormat) > 0) { err_count++; cat_item.SetOperationFailed(); }
+                string destination = PathToDestination(cat_item.fullPath, dest);
+                if (this.SafeCopyFile(cat_item.fullPath, destination, driveFormat) > 0) { err_count++; cat_item.SetOperationFailed(); }
 
                 Manager.UpdateStatus(cat_item.length);
 
@@ -94,7 +94,7 @@ namespace Robosync
             // file adds and updates.
             foreach (CatalogItem cat_item in catalog.FilterAll(fsType.File, operationType.Delete))
             {
-                string destination = this.PathToDestination(cat_item.fullPatch, dest);
+                string destination = this.PathToDestination(cat_item.fullPath, dest);
                 if (this.SafeDeleteFile(destination) > 0) { err_count++; cat_item.SetOperationFailed(); }
 
                 if (this.IsStopping) { throw new InvalidOperationException("Syncronisation is stoped."); }
@@ -102,7 +102,7 @@ namespace Robosync
 
             foreach (CatalogItem cat_item in catalog.FilterAll(fsType.Directory, operationType.Delete))
             {
-                string destination = this.PathToDestination(cat_item.fullPatch, dest);
+                string destination = this.PathToDestination(cat_item.fullPath, dest);
                 if (this.SafeDeleteDir(destination) > 0) { err_count++; cat_item.SetOperationFailed(); }
 
                 if (this.IsStopping) { throw new InvalidOperationException("Syncronisation is stoped."); }
@@ -110,7 +110,7 @@ namespace Robosync
 
             foreach (CatalogItem cat_item in catalog.FilterAll(fsType.Directory, operationType.Add))
             {
-                string destination = PathToDestination(cat_item.fullPatch, dest);
+                string destination = PathToDestination(cat_item.fullPath, dest);
                 if (this.SafeCreateDir(destination) > 0) { err_count++; cat_item.SetOperationFailed(); }
 
                 if (this.IsStopping) { throw new InvalidOperationException("Syncronisation is stoped."); }
@@ -118,10 +118,10 @@ namespace Robosync
 
             foreach (CatalogItem cat_item in catalog.FilterAll(fsType.File, operationType.Add))
             {
-                string destination = PathToDestination(cat_item.fullPatch, dest);
+                string destination = PathToDestination(cat_item.fullPath, dest);
                 // Copies go through the device object built in PrepareMTPFolder, so PrepareSync
                 // must have run on an MTP source first.
-                if (this.SafeCopyMTPFile(cat_item.fullPatch, destination) > 0) { err_count++; cat_item.SetOperationFailed(); }
+                if (this.SafeCopyMTPFile(cat_item.fullPath, destination) > 0) { err_count++; cat_item.SetOperationFailed(); }
                 ;
 
                 if (this.IsStopping) { throw new InvalidOperationException("Syncronisation is stoped."); }
@@ -129,8 +129,8 @@ namespace Robosync
 
             foreach (CatalogItem cat_item in catalog.FilterAll(fsType.File, operationType.Update))
             {
-                string destination = PathToDestination(cat_item.fullPatch, dest);
-                if (SafeCopyMTPFile(cat_item.fullPatch, destination) > 0) { err_count++; cat_item.SetOperationFailed(); }
+                string destination = PathToDestination(cat_item.fullPath, dest);
+                if (SafeCopyMTPFile(cat_item.fullPath, destination) > 0) { err_count++; cat_item.SetOperationFailed(); }
 
                 if (this.IsStopping) { throw new InvalidOperationException("Syncronisation is stoped."); }
             }

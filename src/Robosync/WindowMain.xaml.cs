@@ -66,15 +66,15 @@ namespace Robosync
             // DataGrid.
             List<SyncTask> selected = grTasks.SelectedItems.Cast<SyncTask>().ToList<SyncTask>();
 
-            Thread demoThread = new Thread(() =>
+            Thread syncThread = new Thread(() =>
             {
                 Manager.StartTask(selected);
             });
 
             // STA matches the apartment model the Shell32 COM objects and any WPF UI used from
             // this thread expect.
-            demoThread.SetApartmentState(ApartmentState.STA);
-            demoThread.Start();
+            syncThread.SetApartmentState(ApartmentState.STA);
+            syncThread.Start();
         }
 
         private void CreateTask(object sender, RoutedEventArgs e)

@@ -199,7 +199,7 @@ namespace Robosync
 
             foreach (var item in allItems)
             {
-                var parts = item.fullPatch.Split('\\');
+                var parts = item.fullPath.Split('\\');
                 var current = root;
 
                 foreach (var part in parts)

@@ -22,7 +22,7 @@ namespace Robosync
         internal TextBox txSource;
         internal static Dictionary<string, string> dicPhone = null;
         internal Shell32.Shell shell = null;
-        internal Shell32.FolderItem selecteItem = null;
+        internal Shell32.FolderItem selectedItem = null;
         private MTPDevice mtp = null;
 
         /// <summary>
@@ -125,16 +125,16 @@ namespace Robosync
                 Shell32.FolderItem item = child.Tag as Shell32.FolderItem;
                 if (item != null)
                 {
-                    this.selecteItem = item;
+                    this.selectedItem = item;
                 }
                 else
                 {
-                    this.selecteItem = null;
+                    this.selectedItem = null;
                 }
             }
             else
             {
-                this.selecteItem = null;
+                this.selectedItem = null;
             }
         }
 
@@ -150,11 +150,11 @@ namespace Robosync
 
         private void btAddSource_Click(object sender, RoutedEventArgs e)
         {
-            if (this.selecteItem == null)
+            if (this.selectedItem == null)
             {
                 return;
             }
-            if (!this.selecteItem.IsFolder)
+            if (!this.selectedItem.IsFolder)
             {
                 _ = MessageBox.Show("As source only folder allowed!", "Wrong source");
                 return;
@@ -166,27 +166,27 @@ namespace Robosync
             {
                 if(liSources.Items.Count > 0)
                 {
-                    if (liSources.Items[0].ToString().StartsWith("MTP@") && selecteItem.IsFileSystem)
+                    if (liSources.Items[0].ToString().StartsWith("MTP@") && selectedItem.IsFileSystem)
                     {
                         MessageBox.Show("First source is on MTP-Device. All next sources should be on MTP-Device too!", "Wrong source");
                         return;
                     }
-                    else if (!liSources.Items[0].ToString().StartsWith("MTP@") && !selecteItem.IsFileSystem)
+                    else if (!liSources.Items[0].ToString().StartsWith("MTP@") && !selectedItem.IsFileSystem)
                     {
                         MessageBox.Show("First source is on IO-Device. All next sources should be on IO-Device too!", "Wrong source");
                         return;
                     }
                 }
                 
-                string val = this.selecteItem.Path.ToString();
-                if (!this.selecteItem.IsFileSystem)
+                string val = this.selectedItem.Path.ToString();
+                if (!this.selectedItem.IsFileSystem)
                 {
                     val = this.mtp.PathToHuman(val);
                 }
                 // An empty readable path throws rather than adding a blank source.
                 if (val == "")
                 {
-                    throw new Exception("Function PathToHuman() return empty path. " + this.selecteItem.Name);
+                    throw new Exception("Function PathToHuman() return empty path. " + this.selectedItem.Name);
                 }
                 _ = this.liSources.Items.Add(val);
             }
@@ -194,14 +194,14 @@ namespace Robosync
             {
                 // In sync mode there is one source: it replaces the text box value and the picker
                 // hides.
-                string val = this.selecteItem.Path.ToString();
-                if (!this.selecteItem.IsFileSystem)
+                string val = this.selectedItem.Path.ToString();
+                if (!this.selectedItem.IsFileSystem)
                 {
                     val = this.mtp.PathToHuman(val);
                 }
                 if (val == "")
                 {
-                    throw new Exception("Function PathToHuman() return empty path. " + this.selecteItem.Name);
+                    throw new Exception("Function PathToHuman() return empty path. " + this.selectedItem.Name);
                 }
                 
                 Logger.Info("Path: " + val + ", old:" + this.txSource.Text);

@@ -21,7 +21,7 @@ namespace Robosync
 {
     public class CatalogItem
     {
-        public string fullPatch;
+        public string fullPath;
         public fsType fstype;
         public string tscreate;
         public string tschange;
@@ -30,7 +30,7 @@ namespace Robosync
 
         public CatalogItem(FileInfo fi, operationType operation)
         {
-            fullPatch = fi.FullName;
+            fullPath = fi.FullName;
             fstype = fsType.File;
             tscreate = fi.CreationTime.ToString("G");
             tschange = fi.LastWriteTime.ToString("G");
@@ -40,7 +40,7 @@ namespace Robosync
 
         public CatalogItem(DirectoryInfo di, operationType operation)
         {
-            fullPatch = di.FullName;
+            fullPath = di.FullName;
             fstype = fsType.Directory;
             tscreate = di.CreationTime.ToString("G");
             tschange = di.LastWriteTime.ToString("G");
@@ -50,7 +50,7 @@ namespace Robosync
 
         public CatalogItem(string ofpath, String type, string create, string change, string length)
         {
-            fullPatch = ofpath;
+            fullPath = ofpath;
             this.length = 0;
             if (type == fsType.File.ToString())
             {
@@ -75,7 +75,7 @@ namespace Robosync
         // Create objCatalogItem from FolderItem
         public CatalogItem(String ofpath, Shell32.FolderItem fi)
         {
-            fullPatch = ofpath;
+            fullPath = ofpath;
             if (fi.IsFolder)
             {
                 fstype = fsType.Directory;
@@ -151,7 +151,7 @@ namespace Robosync
 
         public override string ToString()
         {
-            return (fullPatch + Catalog.CSV_SPR +
+            return (fullPath + Catalog.CSV_SPR +
                 fstype + Catalog.CSV_SPR +
                 tscreate + Catalog.CSV_SPR +
                 tschange + Catalog.CSV_SPR +
@@ -290,7 +290,7 @@ namespace Robosync
             // Если это была папка, то все что внутри надо пометить уже deleted, так как самой папки на самом диске уже нет.
             if (itemtodelete.fstype != fsType.Directory) return;
 
-            foreach (CatalogItem ici in Array.FindAll(db.ToArray(), item => (item.fullPatch.StartsWith(itemtodelete.fullPatch + FS_SPR))))
+            foreach (CatalogItem ici in Array.FindAll(db.ToArray(), item => (item.fullPath.StartsWith(itemtodelete.fullPath + FS_SPR))))
             {
                 ici.optype = operationType.Deleted;
             }
@@ -298,7 +298,7 @@ namespace Robosync
 
         public CatalogItem GetItemByPath(String fullname)
         {
-            return Array.Find(db.ToArray(), item => item.fullPatch.Equals(fullname));
+            return Array.Find(db.ToArray(), item => item.fullPath.Equals(fullname));
         }
 
         public CatalogItem[] FilterAll(fsType type, operationType operation)

@@ -114,7 +114,7 @@ namespace Robosync.Tests
             Catalog catalog = new Catalog(dir);
             new Syncer().PrepareSync(new[] { src }, none, none, catalog, dir);
 
-            CatalogItem[] items = catalog.GetAllItems().Where(i => i.fullPatch == turned).ToArray();
+            CatalogItem[] items = catalog.GetAllItems().Where(i => i.fullPath == turned).ToArray();
             Assert.Equal("File Delete, Directory Add", string.Join(", ", items.Select(i => i.fstype + " " + i.optype)));
             Assert.Equal(operationType.Add, catalog.GetItemByPath(Path.Combine(turned, "inner.txt")).optype);
         }
