@@ -106,7 +106,7 @@ namespace Robosync
                     {
                         // The device name sits between "@" and the first backslash;
                         // "MTP@Phone\Card\DCIM" gives "Phone".
-                        _nameMTPDevice = Source[0].Path.Split(@"\"[0])[0];
+                        _nameMTPDevice = Source[0].Path.Split('\\')[0];
                         _nameMTPDevice = _nameMTPDevice.Split('@')[1];
                     }
                     catch (Exception)

@@ -62,7 +62,6 @@ namespace Robosync
             {
                 string destination = PathToDestination(cat_item.fullPath, dest);
                 if (this.SafeCopyFile(cat_item.fullPath, destination, driveFormat) > 0) { err_count++; cat_item.SetOperationFailed(); }
-                ;
                 // Progress grows by the item's length even when the copy failed or was skipped for
                 // size.
                 Manager.UpdateStatus(cat_item.length);
@@ -122,7 +121,6 @@ namespace Robosync
                 // Copies go through the device object built in PrepareMTPFolder, so PrepareSync
                 // must have run on an MTP source first.
                 if (this.SafeCopyMTPFile(cat_item.fullPath, destination) > 0) { err_count++; cat_item.SetOperationFailed(); }
-                ;
 
                 if (this.IsStopping) { throw new InvalidOperationException("Syncronisation is stoped."); }
             }
@@ -148,7 +146,7 @@ namespace Robosync
             // paths, so sources must not be empty.
             syncSource = sources[0];
 
-            if (sources[0].ToString().StartsWith("MTP@"))
+            if (sources[0].StartsWith("MTP@"))
             {
                 this.PrepareMTPFolder(sources, reDir, reFile, catalog);
                 // MTP sources report -1 because no byte total is gathered for them.

@@ -241,8 +241,7 @@ namespace Robosync
         {
             FolderBrowserDialog fb = new FolderBrowserDialog();
 
-            // Compares the DialogResult name as a string.
-            if (fb.ShowDialog().ToString() == "OK")
+            if (fb.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
                 txDest.Text = fb.SelectedPath;
             }
@@ -266,7 +265,7 @@ namespace Robosync
             {
                 FolderBrowserDialog fb = new FolderBrowserDialog();
 
-                if (fb.ShowDialog().ToString() == "OK")
+                if (fb.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
                     txDest.Text = fb.SelectedPath;
                 }

@@ -79,7 +79,7 @@ namespace Robosync
                     {
                         this.mtp = new MTPDevice(item);
                     }
-                    this.mtp.UpdateDictionary(item.Name, item.Path.ToString());
+                    this.mtp.UpdateDictionary(item.Name, item.Path);
                 }
 
                 if (item.IsFolder)
@@ -178,7 +178,7 @@ namespace Robosync
                     }
                 }
                 
-                string val = this.selectedItem.Path.ToString();
+                string val = this.selectedItem.Path;
                 if (!this.selectedItem.IsFileSystem)
                 {
                     val = this.mtp.PathToHuman(val);
@@ -194,7 +194,7 @@ namespace Robosync
             {
                 // In sync mode there is one source: it replaces the text box value and the picker
                 // hides.
-                string val = this.selectedItem.Path.ToString();
+                string val = this.selectedItem.Path;
                 if (!this.selectedItem.IsFileSystem)
                 {
                     val = this.mtp.PathToHuman(val);
@@ -254,7 +254,7 @@ namespace Robosync
                                 {
                                     this.mtp = new MTPDevice(item);
                                 }
-                                this.mtp.UpdateDictionary(item.Name, item.Path.ToString());
+                                this.mtp.UpdateDictionary(item.Name, item.Path);
                             }
                         }
                     }

@@ -40,8 +40,8 @@ namespace Robosync
         private void BrowseDestination(object sender, RoutedEventArgs e)
         {
             System.Windows.Forms.FolderBrowserDialog fd = new System.Windows.Forms.FolderBrowserDialog();
-            // ShowDialog's DialogResult is compared by name. Cancel leaves txDest unchanged.
-            if (fd.ShowDialog().ToString() == "OK")
+            // Cancel leaves txDest unchanged.
+            if (fd.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
                 this.txDest.Text = fd.SelectedPath;
             }

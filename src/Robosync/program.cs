@@ -596,7 +596,7 @@ namespace Robosync
             catalogNames = new Dictionary<String, String>();
             shell = new Shell32.Shell();
             fiRoot = item;
-            UpdateDictionary(item.Name, item.Path.ToString());
+            UpdateDictionary(item.Name, item.Path);
             Logger.Info("Found MTP-device " + item.Name + " " + item.Path);
         }
 
@@ -661,7 +661,7 @@ namespace Robosync
         {
             foreach (Shell32.FolderItem FI in parentFolder.Items())
             {
-                if (FI.Name.ToString() == subFolder) return FI;
+                if (FI.Name == subFolder) return FI;
             }
             return null;
         }
@@ -685,7 +685,7 @@ namespace Robosync
             string[] allParams = path.Split('\\');
             for (int i = 0; i < allParams.Length; i++)
             {
-                if (i >= 0x4 && catalogNames.ContainsKey(allParams[i]))
+                if (i >= 4 && catalogNames.ContainsKey(allParams[i]))
                 {
                     if (humanPath == "")
                     {
