@@ -763,11 +763,11 @@ namespace Robosync
             byte[] bytes = Encoding.UTF8.GetBytes(plainMessage);
             cryptoStream.Write(bytes, 0, bytes.Length);
             cryptoStream.FlushFinalBlock();
-            byte[] array = new byte[memoryStream.Length];
+            byte[] encrypted = new byte[memoryStream.Length];
             memoryStream.Position = 0L;
-            memoryStream.Read(array, 0, (int)memoryStream.Length);
+            memoryStream.Read(encrypted, 0, (int)memoryStream.Length);
             cryptoStream.Close();
-            return Convert.ToBase64String(array);
+            return Convert.ToBase64String(encrypted);
         }
 
         public static string Decrypt(string encryptedBase64, string key)
@@ -778,16 +778,16 @@ namespace Robosync
             };
             PasswordDeriveBytes passwordDeriveBytes = new PasswordDeriveBytes(key, new byte[0]);
             tripleDESCryptoServiceProvider.Key = passwordDeriveBytes.CryptDeriveKey("RC2", "MD5", 128, new byte[8]);
-            var array = Convert.FromBase64String(encryptedBase64);
+            var encrypted = Convert.FromBase64String(encryptedBase64);
             var memoryStream = new MemoryStream(encryptedBase64.Length);
             var cryptoStream = new CryptoStream(memoryStream, tripleDESCryptoServiceProvider.CreateDecryptor(), CryptoStreamMode.Write);
-            cryptoStream.Write(array, 0, array.Length);
+            cryptoStream.Write(encrypted, 0, encrypted.Length);
             cryptoStream.FlushFinalBlock();
-            byte[] array2 = new byte[memoryStream.Length];
+            byte[] decrypted = new byte[memoryStream.Length];
             memoryStream.Position = 0L;
-            memoryStream.Read(array2, 0, (int)memoryStream.Length);
+            memoryStream.Read(decrypted, 0, (int)memoryStream.Length);
             cryptoStream.Close();
-            return Encoding.UTF8.GetString(array2);
+            return Encoding.UTF8.GetString(decrypted);
         }
     }
 }
