@@ -75,11 +75,7 @@ namespace Robosync
 
                 if (!item.IsFileSystem)
                 {
-                    if (this.mtp == null)
-                    {
-                        this.mtp = new MTPDevice(item);
-                    }
-                    this.mtp.UpdateDictionary(item.Name, item.Path);
+                    this.RegisterMtpItem(item);
                 }
 
                 if (item.IsFolder)
@@ -250,16 +246,25 @@ namespace Robosync
 
                             if (!item.IsFileSystem)
                             {
-                                if (this.mtp == null)
-                                {
-                                    this.mtp = new MTPDevice(item);
-                                }
-                                this.mtp.UpdateDictionary(item.Name, item.Path);
+                                this.RegisterMtpItem(item);
                             }
                         }
                     }
                 }
             }
+        }
+
+        /// <summary>
+        /// Registers a non-file-system item with the one shared MTPDevice, which the first such
+        /// item creates, so its shell path can later be turned into a readable path.
+        /// </summary>
+        private void RegisterMtpItem(Shell32.FolderItem item)
+        {
+            if (this.mtp == null)
+            {
+                this.mtp = new MTPDevice(item);
+            }
+            this.mtp.UpdateDictionary(item.Name, item.Path);
         }
 
         /// <summary>
